@@ -458,8 +458,8 @@ public class Control : MonoBehaviour {
             M.Players.ForEach(p => V.updatePlayer(p));
         
         } else if (M.Round <= 1) { // New round requested (not end game).
-            BUtility.Singleton<MVC>.Inst.V.playNewRoundAudio();
-            BUtility.Singleton<MVC>.Inst.M.GameState = Model.State.ANIMATE_NEW_ROUND;
+            V.playNewRoundAudio();
+            M.GameState = Model.State.ANIMATE_NEW_ROUND;
 
             M.Players.ForEach(p => V.updatePlayer(p));
 
@@ -626,7 +626,7 @@ public class Control : MonoBehaviour {
     IEnumerator animateEndGame() {
         Model M = MVC.Inst.M;
         View V = MVC.Inst.V;
-        BUtility.Singleton<MVC>.Inst.M.GameState = Model.State.GAME_OVER;
+        M.GameState = Model.State.GAME_OVER;
         // Every player's final total is recorded before ranking.
         M.Players.ForEach(p => M.appendScore(p.totalScore));
 
