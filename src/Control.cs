@@ -144,9 +144,9 @@ public class Control : MonoBehaviour {
             // A player with a scored zero (a value, not null) for this round counts; the holdout
             // for a round is given once, and only when exactly one such player exists and there is
             // more than one player.
-            List<ModelPlayer> threateners = M.Players.FindAll(p => p.RoundScores[M.Round] == 0 && p.RoundScores[M.Round].HasValue);
-            if (threateners.Count == 1) {
-                M.Holdouts[M.Round] = threateners[0].PlayerId;
+            List<ModelPlayer> zeroScorers = M.Players.FindAll(p => p.RoundScores[M.Round] == 0 && p.RoundScores[M.Round].HasValue);
+            if (zeroScorers.Count == 1) {
+                M.Holdouts[M.Round] = zeroScorers[0].PlayerId;
             }
         }
 
